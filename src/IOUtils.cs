@@ -19,9 +19,9 @@ namespace RenlaTo
         /// <returns>返回0代表未保存成功，1代表保存成功</returns>
         public static string WriteOPLog(LogType logType, string content)
         {
-            // Gives one file per day per category, e.g. BaseDirectory\ErrorLog\<date>.txt. The
+            // Gives one file per day per category, e.g. BaseDirectory/ErrorLog/<date>.txt. The
             // enum name becomes the folder prefix.
-            string filePath = AppDomain.CurrentDomain.BaseDirectory + logType + "Log\\" + DateTime.Now.ToString("yyyy-MM-dd") + ".txt";
+            string filePath = AppDomain.CurrentDomain.BaseDirectory + logType + "Log" + Path.DirectorySeparatorChar + DateTime.Now.ToString("yyyy-MM-dd") + ".txt";
 
             return WriteLog(filePath, content);
         }

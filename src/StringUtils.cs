@@ -118,6 +118,7 @@ namespace RenlaTo
         public static string GetRandomChineseString(int length)
         {
             if (length <= 0) return "";
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);//注册gb2312编码
             string strFirst = "";
 
             for (int i = 0; i < length; i++)
