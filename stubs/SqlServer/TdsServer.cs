@@ -450,25 +450,19 @@ namespace SqlServer
                 writer.Write((byte)0xD1);
                 for (int i = 0; i < types.Length; i++)
                 {
-                    if (types[i] == typeof(long) || types[i] == typeof(double))
+                    bool number = types[i] == typeof(long) || types[i] == typeof(double);
+                    if (row[i] == DBNull.Value && number)
                     {
-                        writer.Write((byte)(row[i] == DBNull.Value ? 0 : 8));
+                        writer.Write((byte)0);
                     }
                     else if (row[i] == DBNull.Value)
                     {
                         writer.Write((ushort)0xFFFF);
                     }
-                    if (row[i] == DBNull.Value)
+                    else if (number)
                     {
-                        continue;
-                    }
-                    if (types[i] == typeof(long))
-                    {
-                        writer.Write((long)row[i]);
-                    }
-                    else if (types[i] == typeof(double))
-                    {
-                        writer.Write((double)row[i]);
+                        writer.Write((byte)8);
+                        writer.Write(types[i] == typeof(long) ? BitConverter.GetBytes((long)row[i]) : BitConverter.GetBytes((double)row[i]));
                     }
                     else
                     {
