@@ -125,7 +125,10 @@ namespace RenlaTo
             try
             {
                 cmd.CommandText = strsql;
-                tb.Load(cmd.ExecuteReader());
+                using (DbDataReader reader = cmd.ExecuteReader())
+                {
+                    tb.Load(reader);
+                }
             }
             catch (Exception e)
             {
@@ -150,7 +153,10 @@ namespace RenlaTo
                 {
                     cmd.Parameters.Add(ps[i]);
                 }
-                tb.Load(cmd.ExecuteReader());
+                using (DbDataReader reader = cmd.ExecuteReader())
+                {
+                    tb.Load(reader);
+                }
             }
             catch (Exception e)
             {

@@ -421,10 +421,10 @@ namespace RenlaTo
         {
             if (rowSpan == 0 && leftCrossRow == 0)//新建一组合并行
             {
-                // Quotes are doubled for the filter literal, but LIKE wildcard characters in the
-                // value still act as patterns and can change the count.
-                DataRow[] drList = dt.Select(crossQueryName + " like '" + dt.Rows[currentIndex][crossQueryName].ToString().Replace("'", "''") + "'");
-                rowSpan = drList.Length;
+                // The group is the run of adjacent rows that hold the same value as this one.
+                int endIndex = currentIndex + 1;
+                while (endIndex < dt.Rows.Count && dt.Rows[endIndex][crossQueryName].ToString() == dt.Rows[currentIndex][crossQueryName].ToString()) endIndex++;
+                rowSpan = endIndex - currentIndex;
                 rowSpanAllRecord = rowSpan;
             }
             // leftRow holds the rows remaining on this page. The excess is kept in leftCrossRow

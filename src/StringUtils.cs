@@ -59,7 +59,7 @@ namespace RenlaTo
         {
             if (originalString.Length <= 0 || length <= 0) return "";
             string resultStr = "";
-            int NumSeed = (int)DateTime.Now.Ticks;//字符串使用的种子
+            int NumSeed = RandomNumberGenerator.GetInt32(int.MaxValue);//字符串使用的种子
             int intRandom = NumSeed;//用来取字符串的随机值
             Random rm;
 
@@ -131,7 +131,7 @@ namespace RenlaTo
                 int frist_seat = random.Next(11, 14);
                 string perfectStr1 = strArrary[frist_seat].Trim();//字符占位第一位
 
-                random = new Random(frist_seat * (int)DateTime.Now.Ticks + i);
+                random = new Random(frist_seat * RandomNumberGenerator.GetInt32(int.MaxValue) + i);
                 int numSeed = 0;
                 if (frist_seat == 13)
                 {
@@ -143,11 +143,11 @@ namespace RenlaTo
                 }
                 string perfectStr2 = strArrary[numSeed].Trim();
 
-                random = new Random(numSeed * (int)DateTime.Now.Ticks + i);
+                random = new Random(numSeed * RandomNumberGenerator.GetInt32(int.MaxValue) + i);
                 int tradeCode = random.Next(10, 16);
                 string perfectStr3 = strArrary[tradeCode].Trim();//保证生成的是稳定汉字
 
-                random = new Random(tradeCode * (int)DateTime.Now.Ticks + i);
+                random = new Random(tradeCode * RandomNumberGenerator.GetInt32(int.MaxValue) + i);
                 int last_seat = 0;
                 if (tradeCode == 10)
                 {
@@ -279,15 +279,15 @@ namespace RenlaTo
         {
             if (str.Length > 0)
             {
+                str = str.Replace("<br />", "\n");
+                str = str.Replace("<br/>", "\n");
+                str = str.Replace("<br>", "\n");
                 str = str.Replace("&gt;", ">");
                 str = str.Replace("&lt;", "<");
                 str = str.Replace("&quot;", "\"");
                 str = str.Replace("&apos;", "'");
                 str = str.Replace("&nbsp;", " ");
                 str = str.Replace("&amp;", "&");
-                str = str.Replace("<br />", "\n");
-                str = str.Replace("<br/>", "\n");
-                str = str.Replace("<br>", "\n");
             }
             return str;
         }
@@ -302,7 +302,7 @@ namespace RenlaTo
         /// <returns>密文</returns>
         public static string MD5Encode(string str)
         {
-            return MD5Encode(str, Encoding.ASCII);
+            return MD5Encode(str, Encoding.UTF8);
         }
 
         /// <summary>
@@ -331,10 +331,10 @@ namespace RenlaTo
         /// <returns>密文</returns>
         public static byte[] CreateMD5Byte(byte[] original)
         {
-            MD5CryptoServiceProvider MD5 = new MD5CryptoServiceProvider();
-            byte[] encrypted = MD5.ComputeHash(original);
-            MD5 = null;
-            return encrypted;
+            using (MD5CryptoServiceProvider MD5 = new MD5CryptoServiceProvider())
+            {
+                return MD5.ComputeHash(original);
+            }
         }
         #endregion
 
@@ -404,11 +404,16 @@ namespace RenlaTo
         /// <returns>密文</returns>
         public static byte[] Encrypt(byte[] original, byte[] key)
         {
-            TripleDESCryptoServiceProvider des = new TripleDESCryptoServiceProvider();
-            des.Key = CreateMD5Byte(key);
-            des.Mode = CipherMode.ECB;
+            using (TripleDESCryptoServiceProvider des = new TripleDESCryptoServiceProvider())
+            {
+                des.Key = CreateMD5Byte(key);
+                des.Mode = CipherMode.ECB;
 
-            return des.CreateEncryptor().TransformFinalBlock(original, 0, original.Length);
+                using (ICryptoTransform transform = des.CreateEncryptor())
+                {
+                    return transform.TransformFinalBlock(original, 0, original.Length);
+                }
+            }
         }
         #endregion
 
@@ -489,11 +494,16 @@ namespace RenlaTo
         /// <returns>明文</returns>
         public static byte[] Decrypt(byte[] encrypted, byte[] key)
         {
-            TripleDESCryptoServiceProvider des = new TripleDESCryptoServiceProvider();
-            des.Key = CreateMD5Byte(key);
-            des.Mode = CipherMode.ECB;
+            using (TripleDESCryptoServiceProvider des = new TripleDESCryptoServiceProvider())
+            {
+                des.Key = CreateMD5Byte(key);
+                des.Mode = CipherMode.ECB;
 
-            return des.CreateDecryptor().TransformFinalBlock(encrypted, 0, encrypted.Length);
+                using (ICryptoTransform transform = des.CreateDecryptor())
+                {
+                    return transform.TransformFinalBlock(encrypted, 0, encrypted.Length);
+                }
+            }
         }
         #endregion
         #endregion

@@ -74,6 +74,11 @@ namespace RenlaTo.Tests
                 + "<tr class='oddTr' id='tr'><td rowspan='1'>a</td><td>n6</td></tr>"
                 + "<tr class='evenTr' id='tr'><td rowspan='1'>b</td><td>n7</td></tr></table></div></div>", html);
 
+            // Only adjacent equal values merge; wildcards and nulls are plain values
+            html = HTMLTable.CreateHTMLTable(Table("a", "b", "a", null, "c*d"), null, 10, false, 9, false, false, "", new ArrayList { 1 }, "grp");
+            Assert.Equal(5, Regex.Matches(html, "<td rowspan='1'>").Count);
+            Assert.Contains("<td rowspan='1'>a</td><td>n2</td>", html);
+
             html = HTMLTable.CreateHTMLTable(Table("a"), null, 10, false, 9, false, true, "", null, "", new Dictionary<int, int> { { 2, 3 } });
             Assert.Contains("<tr id='dyTalbeHeader'><th class='dyTh1'>grp</th><th class='dyTh2' colspan='3'>name</th></tr>", html);
         }

@@ -73,6 +73,7 @@ namespace RenlaTo.Tests
         {
             Assert.Equal("900150983CD24FB0D6963F7D28E17F72", StringUtils.MD5Encode("abc"));
             Assert.Equal("A7BAC2239FCDCB3A067903D8077C4A07", StringUtils.MD5Encode("中文", Encoding.UTF8));
+            Assert.Equal(StringUtils.MD5Encode("中文", Encoding.UTF8), StringUtils.MD5Encode("中文"));
             Assert.Equal(16, StringUtils.CreateMD5Byte(new byte[0]).Length);
         }
 
