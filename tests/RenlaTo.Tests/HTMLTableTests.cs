@@ -25,7 +25,7 @@ namespace RenlaTo.Tests
         }
 
         /// <summary>
-        /// Job 10: parameter messages, screens, titles, tr ids, page links and a given row method
+        /// Parameter messages, screens, titles, tr ids, page links and a given row method
         /// </summary>
         [Fact]
         public void PagedTable()
@@ -55,7 +55,7 @@ namespace RenlaTo.Tests
         }
 
         /// <summary>
-        /// Job 11: merged rows split across screens, and header colspans
+        /// Merged rows split across screens, and header colspans
         /// </summary>
         [Fact]
         public void MergedRowsAndColspans()

@@ -11,7 +11,7 @@ namespace RenlaTo.Tests
     public class IOUtilsTests
     {
         /// <summary>
-        /// Job 12: the day's file under the type's folder, and a path with no folder
+        /// The day's file under the type's folder, and a path with no folder
         /// </summary>
         [Fact]
         public void WriteLogs()

@@ -12,10 +12,10 @@ namespace RenlaTo.Tests
     public class OleDBTests
     {
         /// <summary>
-        /// Job 18: connect, both constructors, SQL, DataAdapter, a rollback
+        /// Connect, both constructors, SQL, DataAdapter, a rollback
         /// </summary>
         [Fact]
-        public void OleDbJob()
+        public void ConnectAndQuery()
         {
             string file = Path.GetTempFileName();
             string connectionString = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + file;

@@ -13,10 +13,10 @@ namespace RenlaTo.Tests
     public class OracleDBTests
     {
         /// <summary>
-        /// Job 17: connect, SQL, DataAdapter, transactions, type mapping, parameter filter
+        /// Connect, SQL, DataAdapter, transactions, type mapping, parameter filter
         /// </summary>
         [Fact]
-        public void OracleJob()
+        public void ConnectAndQuery()
         {
             string file = Path.GetTempFileName();
             Assert.Equal("Persist Security Info=True;Unicode=True;Data Source=" + file + ";User ID=scott;Password=tiger", OracleDB.CreateConnectionString(file, "scott", "tiger"));

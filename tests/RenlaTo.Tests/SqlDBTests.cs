@@ -14,20 +14,20 @@ namespace RenlaTo.Tests
     public class SqlDBTests
     {
         /// <summary>
-        /// Job 16: connect, SQL with parameters, transactions, DataAdapter, errors
+        /// Connect, SQL with parameters, transactions, DataAdapter, errors
         /// </summary>
         [Fact]
-        public void SqlServerJob()
+        public void ConnectAndQuery()
         {
             TdsServer server = new TdsServer(Path.Combine(Path.GetTempPath(), "renlato-sql-" + Guid.NewGuid().ToString("N")));
             server.Start(0);
             string address = "127.0.0.1," + server.Port;
-            string connectionString = "server=" + address + ";uid=sa;pwd=x;database=job16";
+            string connectionString = "server=" + address + ";uid=sa;pwd=x;database=demo";
 
             Assert.True(SqlDB.ConnectTest(connectionString));
-            Assert.False(SqlDB.ConnectTest("server=127.0.0.1,1;uid=sa;pwd=x;database=job16;Connect Timeout=1"));
+            Assert.False(SqlDB.ConnectTest("server=127.0.0.1,1;uid=sa;pwd=x;database=demo;Connect Timeout=1"));
 
-            using (SqlDB db = new SqlDB(address, "job16", "sa", "x"))
+            using (SqlDB db = new SqlDB(address, "demo", "sa", "x"))
             {
                 db.RunSql("create table t (id integer, name text, score real, ok integer)");
                 Assert.Equal(1, db.RunSql("insert into t values (@id, @name, @score, @ok)",

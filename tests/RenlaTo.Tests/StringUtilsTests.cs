@@ -11,7 +11,7 @@ namespace RenlaTo.Tests
     public class StringUtilsTests
     {
         /// <summary>
-        /// Job 1: special characters and the XML and HTML round trips
+        /// Special characters and the XML and HTML round trips
         /// </summary>
         [Fact]
         public void CleanAndEncodeText()
@@ -25,7 +25,7 @@ namespace RenlaTo.Tests
         }
 
         /// <summary>
-        /// Job 2: JavaScript escape and unescape
+        /// JavaScript escape and unescape
         /// </summary>
         [Fact]
         public void JsonEscape()
@@ -35,7 +35,7 @@ namespace RenlaTo.Tests
         }
 
         /// <summary>
-        /// Job 3: unique and random strings keep their length and alphabet
+        /// Unique and random strings keep their length and alphabet
         /// </summary>
         [Fact]
         public void RandomStrings()
@@ -49,7 +49,7 @@ namespace RenlaTo.Tests
         }
 
         /// <summary>
-        /// Job 4: GB2312 level-1 characters
+        /// GB2312 level-1 characters
         /// </summary>
         [Fact]
         public void RandomChinese()
@@ -66,7 +66,7 @@ namespace RenlaTo.Tests
         }
 
         /// <summary>
-        /// Job 5: MD5
+        /// MD5
         /// </summary>
         [Fact]
         public void Md5()
@@ -78,7 +78,7 @@ namespace RenlaTo.Tests
         }
 
         /// <summary>
-        /// Job 6: every 3DES overload round-trips; keys change the cipher text
+        /// Every 3DES overload round-trips; keys change the cipher text
         /// </summary>
         [Fact]
         public void TripleDes()

@@ -20,7 +20,7 @@ namespace RenlaTo.Tests
         }
 
         /// <summary>
-        /// Job 7: each edit is saved to the file
+        /// Each edit is saved to the file
         /// </summary>
         [Fact]
         public void EditInPlace()
@@ -45,7 +45,7 @@ namespace RenlaTo.Tests
         }
 
         /// <summary>
-        /// Job 8: a new document built in memory and saved
+        /// A new document built in memory and saved
         /// </summary>
         [Fact]
         public void BuildNewDocument()
@@ -67,7 +67,7 @@ namespace RenlaTo.Tests
         }
 
         /// <summary>
-        /// Job 9: the read methods
+        /// The read methods
         /// </summary>
         [Fact]
         public void Read()
