@@ -17,13 +17,13 @@ namespace RenlaTo
         /// <returns></returns>
         public static Dictionary<string, OracleType> GetOracleTypeMapping()
         {
-            Dictionary<string, OracleType> colMapOdbcType = new Dictionary<string, OracleType>();
-            colMapOdbcType.Add("DATE", OracleType.DateTime);
-            colMapOdbcType.Add("VARCHAR2", OracleType.VarChar);
-            colMapOdbcType.Add("NUMBER", OracleType.Number);
-            colMapOdbcType.Add("BLOB", OracleType.Blob);
+            Dictionary<string, OracleType> colMapOracleType = new Dictionary<string, OracleType>();
+            colMapOracleType.Add("DATE", OracleType.DateTime);
+            colMapOracleType.Add("VARCHAR2", OracleType.VarChar);
+            colMapOracleType.Add("NUMBER", OracleType.Number);
+            colMapOracleType.Add("BLOB", OracleType.Blob);
 
-            return colMapOdbcType;
+            return colMapOracleType;
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace RenlaTo
             long i = 1;
             foreach (byte b in Guid.NewGuid().ToByteArray())
             {
-                i *= ((int)(b) + 1);
+                i *= b + 1;
             }
 
             return string.Format("{0:x}", i - DateTime.Now.Ticks);
@@ -65,7 +65,7 @@ namespace RenlaTo
 
             for (int i = 0; i < length; i++)
             {
-                rm = new Random(Convert.ToInt32((NumSeed + randomNum) * (intRandom + randomNum + i) + i * (randomNum + i)));
+                rm = new Random((NumSeed + randomNum) * (intRandom + randomNum + i) + i * (randomNum + i));
 
                 intRandom = rm.Next(originalString.Length);
 
@@ -170,7 +170,7 @@ namespace RenlaTo
 
                 Encoding chinese = Encoding.GetEncoding("gb2312");//十六进制转为汉字
 
-                string get_num = chinese.GetString((byte[])Convert.ChangeType(bufferConvert, typeof(byte[])));
+                string get_num = chinese.GetString(bufferConvert);
 
                 strFirst = strFirst + get_num;
             }

@@ -19,7 +19,7 @@ namespace RenlaTo
         /// One document per instance. Only the path constructor loads a file and sets the path that
         /// the edit methods save to.
         /// </summary>
-        private XmlDocument xmlDoc = new System.Xml.XmlDocument();
+        private XmlDocument xmlDoc = new XmlDocument();
         private XmlNode xmlNode;
         private XmlElement xmlElem;
         string xmlFilePath = "";
@@ -145,9 +145,9 @@ namespace RenlaTo
 
             rootNode.AppendChild(subRootNode);
 
-            XmlElement xele10 = xmlDoc.CreateElement(nodeName);
-            xele10.InnerText = content;
-            subRootNode.AppendChild(xele10);
+            XmlElement newElem = xmlDoc.CreateElement(nodeName);
+            newElem.InnerText = content;
+            subRootNode.AppendChild(newElem);
 
             xmlDoc.Save(xmlFilePath);
         }
@@ -237,8 +237,8 @@ namespace RenlaTo
         {
             // The CreatNewNode overloads change only memory. Call XmlSave to write the result.
             XmlNode rootNode = xmlDoc.SelectSingleNode(curNodeXPath);
-            XmlElement xele10 = xmlDoc.CreateElement(nodeName);
-            rootNode.AppendChild(xele10);
+            XmlElement newElem = xmlDoc.CreateElement(nodeName);
+            rootNode.AppendChild(newElem);
         }
         /// <summary>
         /// 创建带有值的新节点
@@ -249,9 +249,9 @@ namespace RenlaTo
         public void CreatNewNode(string curNodeXPath, string nodeName, string content)
         {
             XmlNode rootNode = xmlDoc.SelectSingleNode(curNodeXPath);
-            XmlElement xele10 = xmlDoc.CreateElement(nodeName);
-            xele10.InnerText = content;
-            rootNode.AppendChild(xele10);
+            XmlElement newElem = xmlDoc.CreateElement(nodeName);
+            newElem.InnerText = content;
+            rootNode.AppendChild(newElem);
         }
         /// <summary>
         /// 创建带属性的新节点
@@ -263,9 +263,9 @@ namespace RenlaTo
         public void CreatNewNode(string curNodeXPath, string nodeName, string attributeName, string attributeText)
         {
             XmlNode rootNode = xmlDoc.SelectSingleNode(curNodeXPath);
-            XmlElement xele10 = xmlDoc.CreateElement(nodeName);
-            xele10.SetAttribute(attributeName, attributeText);
-            rootNode.AppendChild(xele10);
+            XmlElement newElem = xmlDoc.CreateElement(nodeName);
+            newElem.SetAttribute(attributeName, attributeText);
+            rootNode.AppendChild(newElem);
         }
         /// <summary>
         /// 创建带属性和值的新节点
@@ -278,10 +278,10 @@ namespace RenlaTo
         public void CreatNewNode(string curNodeXPath, string nodeName, string attributeName, string attributeText, string content)
         {
             XmlNode rootNode = xmlDoc.SelectSingleNode(curNodeXPath);
-            XmlElement xele10 = xmlDoc.CreateElement(nodeName);
-            xele10.SetAttribute(attributeName, attributeText);
-            xele10.InnerText = content;
-            rootNode.AppendChild(xele10);
+            XmlElement newElem = xmlDoc.CreateElement(nodeName);
+            newElem.SetAttribute(attributeName, attributeText);
+            newElem.InnerText = content;
+            rootNode.AppendChild(newElem);
         }
 
         /// <summary>
@@ -296,10 +296,10 @@ namespace RenlaTo
         public void CreatNewNode(string curNodeXPath, string nodeName, string attributeName, string attributeText, string attributeName2, string attributeText2)
         {
             XmlNode rootNode = xmlDoc.SelectSingleNode(curNodeXPath);
-            XmlElement xele10 = xmlDoc.CreateElement(nodeName);
-            xele10.SetAttribute(attributeName, attributeText);
-            xele10.SetAttribute(attributeName2, attributeText2);
-            rootNode.AppendChild(xele10);
+            XmlElement newElem = xmlDoc.CreateElement(nodeName);
+            newElem.SetAttribute(attributeName, attributeText);
+            newElem.SetAttribute(attributeName2, attributeText2);
+            rootNode.AppendChild(newElem);
         }
         /// <summary>
         /// 创建带两个属性和值的新节点
@@ -314,11 +314,11 @@ namespace RenlaTo
         public void CreatNewNode(string curNodeXPath, string nodeName, string attributeName, string attributeText, string attributeName2, string attributeText2, string content)
         {
             XmlNode rootNode = xmlDoc.SelectSingleNode(curNodeXPath);
-            XmlElement xele10 = xmlDoc.CreateElement(nodeName);
-            xele10.SetAttribute(attributeName, attributeText);
-            xele10.SetAttribute(attributeName2, attributeText2);
-            xele10.InnerText = content;
-            rootNode.AppendChild(xele10);
+            XmlElement newElem = xmlDoc.CreateElement(nodeName);
+            newElem.SetAttribute(attributeName, attributeText);
+            newElem.SetAttribute(attributeName2, attributeText2);
+            newElem.InnerText = content;
+            rootNode.AppendChild(newElem);
         }
         /// <summary>
         /// 保存操作后的XML文件
@@ -357,11 +357,10 @@ namespace RenlaTo
         /// <returns></returns>
         public string ReadXmlReturnNode(string nodeName)
         {
-            XmlNodeList xmlNodeList;
-            xmlNodeList = xmlDoc.GetElementsByTagName(nodeName);
+            XmlNodeList xmlNodeList = xmlDoc.GetElementsByTagName(nodeName);
             // Takes the first match in document order. A missing tag makes Item(0) null and
             // throws.
-            return (xmlNodeList.Item(0).InnerText.ToString());
+            return xmlNodeList.Item(0).InnerText;
         }
 
         /// <summary>
